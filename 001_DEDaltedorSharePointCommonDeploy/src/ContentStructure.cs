@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Diagnostics;
 using Microsoft.SharePoint;
-using Microsoft.SharePoint.Publishing;
 using Microsoft.SharePoint.Navigation;
 
 namespace DE.Daltedor.SharePoint.Common.Deployment

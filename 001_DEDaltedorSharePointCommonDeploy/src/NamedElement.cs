@@ -13,7 +13,6 @@ using System.Xml.Serialization;
 
 using Microsoft.SharePoint.Administration;
 using Microsoft.SharePoint.Utilities;
-using Microsoft.SharePoint.Workflow;
 
 namespace DE.Daltedor.SharePoint.Common.Deployment {
     [Serializable]
@@ -80,8 +79,11 @@ namespace DE.Daltedor.SharePoint.Common.Deployment {
                 if (fields != null) {
                     try {
                         // Lookup order: ASP.NET global resources first, then a resx manager over
-                        // the setup Resources folder, then the resx XML itself.
+                        // the setup Resources folder, then the resx XML itself. Global resources
+                        // that do not hold the key go on to the resx files as well.
                         result = HttpContext.GetGlobalResourceObject(fields.ClassKey, fields.ResourceKey, Thread.CurrentThread.CurrentUICulture) as string;
+                        if (result == null)
+                            throw new MissingManifestResourceException(fields.ClassKey);
                     }
                     catch {
                         string resourcesPath = SPUtility.GetGenericSetupPath("Resources");

@@ -3,7 +3,6 @@ using System.Web.Script.Services;
 using System.Web.Services;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
-using Microsoft.SharePoint.WebControls;
 using Microsoft.SharePoint.WebPartPages;
 
 namespace DE.Daltedor.SharePoint.Common.Deployment.Administration {

@@ -1,7 +1,5 @@
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
-using Microsoft.SharePoint.Workflow;
-using Microsoft.SharePoint.Publishing;
 using Microsoft.SharePoint.Administration;
 
 namespace DE.Daltedor.SharePoint.Common.Deployment.FileExtensionActions
