@@ -25,6 +25,7 @@ namespace DE.Daltedor.SharePoint.Common.Deployment {
         private ContentStructureImporter(string contentStructureDescriptionXmlPath, SPFeatureReceiverProperties receiverProperties) {
             _contentStructureDescriptionXmlPath = contentStructureDescriptionXmlPath;
             ReceiverProperties = receiverProperties;
+            FeatureWeb = null;
         }
 
         public ContentStructureImporter(string contentStructureDescriptionXmlPath, string webUrl) {
@@ -95,6 +96,7 @@ namespace DE.Daltedor.SharePoint.Common.Deployment {
         /// Loads the file extensions and their actions.
         /// </summary>
         private void LoadFileExtensionActions() {
+            _fileExtensionActions = new FileExtensionActionDictionary();
             if(_contentStructure.FileExtensionActions != null) {
                 for(var i = 0; i < _contentStructure.FileExtensionActions.Length; i++) {
                     var fileExtensionActionType = Type.GetType(_contentStructure.FileExtensionActions[i]);

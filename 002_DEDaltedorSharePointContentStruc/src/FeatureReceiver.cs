@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
-using DE.Daltedor.SharePoint.SPContentStructure.Import;
+using DE.Daltedor.SharePoint.Common.Deployment;
 
 namespace DE.Daltedor.SharePoint.ContentStructureDemoReceiver
 {
@@ -49,7 +49,7 @@ namespace DE.Daltedor.SharePoint.ContentStructureDemoReceiver
                 if (!Path.IsPathRooted(contentStructureXmlPath))
                     contentStructureXmlPath = Path.Combine(properties.Definition.RootDirectory, contentStructureXmlPath);
 
-                SPContentStructureImport.Import(contentStructureXmlPath, properties);
+                ContentStructureImporter.Execute(contentStructureXmlPath, properties);
 
                 Trace.WriteLine(">>> Das Aktivieren war erfolgreich.");
             }

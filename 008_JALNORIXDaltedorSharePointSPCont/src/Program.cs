@@ -1,5 +1,5 @@
 using System;
-using JALNORIX.Daltedor.SharePoint.SPContentStructure.Import;
+using DE.Daltedor.SharePoint.Common.Deployment;
 using System.Threading;
 
 namespace JALNORIX.Daltedor.SharePoint.SPContentStructure
@@ -25,7 +25,7 @@ namespace JALNORIX.Daltedor.SharePoint.SPContentStructure
 
                 try
                 {
-                    SPContentStructureImport.Import(relativeFilePath, webUrl);
+                    ContentStructureImporter.Execute(relativeFilePath, webUrl);
                     Console.WriteLine("Import erfolgreich!");
                     // Keeps the success message visible for two seconds before the process exits.
                     Thread.Sleep(2000);

@@ -14,6 +14,7 @@ namespace DE.Daltedor.SharePoint.Common.Deployment.FileExtensionActions
     {
         private Dictionary<SupportedFileExtension, IFileExtensionAction> _fileExtensionActions;
         private Dictionary<String, SupportedFileExtension> _supportedFileExtensions;
+        private Dictionary<IFileExtensionAction, List<string>> _deferredFolders;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="FileExtensionActionDictionary"/> class.
@@ -22,6 +23,7 @@ namespace DE.Daltedor.SharePoint.Common.Deployment.FileExtensionActions
         {
             this._fileExtensionActions = new Dictionary<SupportedFileExtension, IFileExtensionAction>();
             this._supportedFileExtensions = new Dictionary<string, SupportedFileExtension>();
+            this._deferredFolders = new Dictionary<IFileExtensionAction, List<string>>();
         }
 
         /// <summary>
@@ -63,20 +65,37 @@ namespace DE.Daltedor.SharePoint.Common.Deployment.FileExtensionActions
             if (this._supportedFileExtensions.ContainsKey(extension))
             {
                 // Every handler registered for the extension runs. Handlers whose attribute has
-                // ExecuteForEachFile false are never run from here.
+                // ExecuteForEachFile false only remember the file's folder here; Execute() runs
+                // them once per folder.
                 foreach (KeyValuePair<SupportedFileExtension, IFileExtensionAction> pair in this._fileExtensionActions)
                 {
                     if (pair.Key.FileExtension.ToLower() == extension)
                     {
                         if (pair.Key.ExecuteForEachFile)
                             pair.Value.ExecuteAction(itemDefinition, file);
+                        else
+                        {
+                            string folder = itemDefinition.Path.Substring(0, Math.Max(0, itemDefinition.Path.LastIndexOfAny(new char[] { '\\', '/' })));
+                            if (!this._deferredFolders.ContainsKey(pair.Value))
+                                this._deferredFolders.Add(pair.Value, new List<string>());
+                            if (!this._deferredFolders[pair.Value].Contains(folder))
+                                this._deferredFolders[pair.Value].Add(folder);
+                        }
                     }
                 }
             }
         }
 
+        /// <summary>
+        /// Runs the handlers with ExecuteForEachFile false once for each folder they remembered.
+        /// </summary>
         public void Execute()
         {
+            foreach (KeyValuePair<IFileExtensionAction, List<string>> pair in this._deferredFolders)
+            {
+                foreach (string folder in pair.Value)
+                    pair.Key.ExecuteAction(folder);
+            }
         }
     }
 }
