@@ -84,7 +84,7 @@ namespace DE.Daltedor.SharePoint.Common.Deployment.Administration {
             using(var site = new SPSite(url)) {
                 var partUrl = url.Remove(0, site.Url.Length);
                 using(var web = site.OpenWeb(partUrl)) {
-                    AppConfigModifier.Execute(configurationPath, web, false, true);
+                    AppConfigModifier.Execute(configurationPath, web, removeModifications, true);
                 }
             }
         }

@@ -25,12 +25,12 @@ namespace DE.Daltedor.SharePoint.Common.Deployment.Administration {
                     if(automaticSchedulingStart == 7) {
                         dayOfWeek = (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), 0);
                     } else {
-                        dayOfWeek = (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), automaticSchedulingStart - 1);
+                        dayOfWeek = (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), automaticSchedulingStart);
                     }
                     if(automaticSchedulingEnd == 7) {
                         dayOfWeek2 = (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), 0);
                     } else {
-                        dayOfWeek2 = (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), automaticSchedulingEnd - 1);
+                        dayOfWeek2 = (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), automaticSchedulingEnd);
                     }
                     return CreateWeeklySchedule(dayOfWeek, dayOfWeek2, 3, 4, 0, 0, 0, 0);
                 case Period.Monthly:
