@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Serialization;
+using DE.Daltedor.SharePoint.Common.Deployment;
 
 namespace DE.Daltedor.SharePoint.SPContentStructure.Import
 {
