@@ -40,8 +40,6 @@ namespace Microsoft.SharePoint.Navigation
             _owner = owner;
         }
 
-        public int Id { get { return Data.Id; } }
-
         public string Title
         {
             get { return Data.Title; }

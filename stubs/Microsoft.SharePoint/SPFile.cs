@@ -54,8 +54,6 @@ namespace Microsoft.SharePoint
 
         public string Name { get { return Path.GetFileName(WebRelativeUrl); } }
 
-        public string Url { get { return WebRelativeUrl; } }
-
         public SPListItem Item { get { return new SPListItem(_web, Data); } }
 
         /// <summary>The file's properties; saved by Update.</summary>

@@ -51,11 +51,7 @@ namespace Microsoft.SharePoint
             set { Data.Description = value; }
         }
 
-        public CultureInfo Locale
-        {
-            get { return new CultureInfo(Data.Locale); }
-            set { Data.Locale = value.LCID; }
-        }
+        public CultureInfo Locale { get { return new CultureInfo(Data.Locale); } }
 
         /// <summary>The web's property bag; saved by Update.</summary>
         public Hashtable AllProperties
