@@ -2,7 +2,6 @@
 // <Web> element of its site's XML file; Update and the calls that change it save that file.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using Microsoft.SharePoint.Navigation;
