@@ -1,0 +1,58 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using DE.Daltedor.SharePoint.Common.Deployment;
+using Common = DE.Daltedor.SharePoint.SPContentStructure.Common;
+using Import = DE.Daltedor.SharePoint.SPContentStructure.Import;
+
+namespace ElementModel
+{
+    /// <summary>
+    /// Does the caller's part for the element model libraries: builds an owner and a list of
+    /// elements named on the command line and prints what each element gets from its owner.
+    /// Usage: ElementModel.exe &lt;Action&gt; &lt;true|false&gt; &lt;name&gt; [&lt;name&gt; ...]
+    /// </summary>
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            var owner = new Common.HierarchicalElement<Common.IHierarchicalElement>
+            {
+                Identifier = "owner",
+                Action = (Common.ActionType)Enum.Parse(typeof(Common.ActionType), args[0]),
+                Recursive = bool.Parse(args[1])
+            };
+            var elements = new Common.HierarchicalList<Common.IHierarchicalElement, Common.HierarchicalElement<Common.IHierarchicalElement>>(owner);
+            var items = new Import.HierarchicalList<Owner, Child>(new Owner { Title = "owner" });
+            for (int i = 2; i < args.Length; i++)
+            {
+                elements.Add(new Common.HierarchicalElement<Common.IHierarchicalElement> { Identifier = args[i] });
+                items.Add(new Child { Title = args[i] });
+            }
+            foreach (var element in elements)
+                Console.WriteLine("003 {0}: Action={1} Recursive={2}", element.Identifier, element.Action, element.Recursive);
+            foreach (Child item in items)
+                Console.WriteLine("004 {0}: Parent={1}", item.Title, item.Parent.Title);
+        }
+    }
+
+    /// <summary>
+    /// The caller's owner type; the members that the example does not use return null.
+    /// </summary>
+    class Owner : Import.NamedElement, IBaseItem
+    {
+        public List<Property> Properties { get { return null; } }
+        public Permissions Permissions { get { return null; } }
+        public string Url { get { return null; } }
+        public string AbsoluteUrl { get { return null; } }
+        public Hashtable GetProperiesAsHashtable(CultureInfo culture) { return null; }
+    }
+
+    /// <summary>
+    /// The caller's item type.
+    /// </summary>
+    class Child : Import.NamedElement<Owner>
+    {
+    }
+}
