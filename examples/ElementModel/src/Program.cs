@@ -5,6 +5,7 @@ using System.Globalization;
 using DE.Daltedor.SharePoint.Common.Deployment;
 using Common = DE.Daltedor.SharePoint.SPContentStructure.Common;
 using Import = DE.Daltedor.SharePoint.SPContentStructure.Import;
+using Element = DE.Daltedor.SharePoint.SPContentStructure.Common.HierarchicalElement<DE.Daltedor.SharePoint.SPContentStructure.Common.IHierarchicalElement>;
 
 namespace ElementModel
 {
@@ -17,22 +18,22 @@ namespace ElementModel
     {
         static void Main(string[] args)
         {
-            var owner = new Common.HierarchicalElement<Common.IHierarchicalElement>
+            var owner = new Element
             {
                 Identifier = "owner",
                 Action = (Common.ActionType)Enum.Parse(typeof(Common.ActionType), args[0]),
                 Recursive = bool.Parse(args[1])
             };
-            var elements = new Common.HierarchicalList<Common.IHierarchicalElement, Common.HierarchicalElement<Common.IHierarchicalElement>>(owner);
+            var elements = new Common.HierarchicalList<Common.IHierarchicalElement, Element>(owner);
             var items = new Import.HierarchicalList<Owner, Child>(new Owner { Title = "owner" });
             for (int i = 2; i < args.Length; i++)
             {
-                elements.Add(new Common.HierarchicalElement<Common.IHierarchicalElement> { Identifier = args[i] });
+                elements.Add(new Element { Identifier = args[i] });
                 items.Add(new Child { Title = args[i] });
             }
             foreach (var element in elements)
                 Console.WriteLine("003 {0}: Action={1} Recursive={2}", element.Identifier, element.Action, element.Recursive);
-            foreach (Child item in items)
+            foreach (var item in items)
                 Console.WriteLine("004 {0}: Parent={1}", item.Title, item.Parent.Title);
         }
     }
