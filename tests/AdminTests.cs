@@ -72,9 +72,9 @@ namespace DE.Daltedor.Tests
             Assert.Equal(new[] { "two" }, Jobs().Select(j => j.Name));
         }
 
-        private string ModificationsXml()
+        private string ModificationsXml(string name = "state/mods.xml")
         {
-            return Write("mods.xml", "<Root xmlns=\"http://daltedor/2009/07/Deployment/1.0/AppConfigModifications\">"
+            return Write(name, "<Root xmlns=\"http://daltedor/2009/07/Deployment/1.0/AppConfigModifications\">"
                 + "<AppConfigModification Name=\"add[@key='A']\" XPath=\"configuration/appSettings\" Owner=\"o\" Sequence=\"1\" Type=\"EnsureChildNode\"><add key=\"A\" value=\"1\"/></AppConfigModification>"
                 + "<AppConfigModification Name=\"debug\" XPath=\"configuration/system.web/compilation\" Owner=\"o\" Type=\"EnsureAttribute\">\n   true  \n</AppConfigModification></Root>");
         }
@@ -91,6 +91,9 @@ namespace DE.Daltedor.Tests
             Assert.Equal("true", modifications[1].Value);
 
             _service.ModifyWebConfig(ModificationsXml(), SiteUrl, true);
+            Assert.Empty(new SPSite(SiteUrl).WebApplication.WebConfigModifications);
+
+            Assert.Throws<ArgumentException>(() => _service.ModifyWebConfig(ModificationsXml("outside.xml"), SiteUrl, false));
             Assert.Empty(new SPSite(SiteUrl).WebApplication.WebConfigModifications);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
@@ -74,6 +75,8 @@ namespace DE.Daltedor.Tests
         {
             public string Name { get { return "srv"; } }
             public List<string> Items { get { return new List<string> { "zero", "one" }; } }
+            public Dictionary<string, string> Codes { get { return new Dictionary<string, string> { { "5", "five" } }; } }
+            public Hashtable Ids { get { return new Hashtable { { 7, "seven" } }; } }
             public string Join(string a, int b) { return a + b; }
         }
 
@@ -81,7 +84,7 @@ namespace DE.Daltedor.Tests
         public void ObjectContext_ResolvesMemberIndexerAndMethod()
         {
             var context = new Dictionary<string, object> { { "Ctx", new Host() } };
-            Assert.Equal("srv one x1 srv", InMemory("ObjectContext", "{Ctx.Name} {Ctx.Items[1]} {Ctx.Join(&quot;x&quot;, 1)} {Ctx.Name}", "\\{[^}]*\\}", "", "ReplaceAll", context));
+            Assert.Equal("srv one five seven x1 srv", InMemory("ObjectContext", "{Ctx.Name} {Ctx.Items[1]} {Ctx.Codes[5]} {Ctx.Ids[7]} {Ctx.Join(&quot;x&quot;, 1)} {Ctx.Name}", "\\{[^}]*\\}", "", "ReplaceAll", context));
         }
 
         [Fact]

@@ -109,16 +109,17 @@ namespace DE.Daltedor.SharePoint.Common.Deployment
 			// HttpContext.Current is cleared only when the caller asks for it, before the changes
 			// are pushed to the servers.
 			if (_deleteHttpContextBeforeUpdate) HttpContext.Current = null;
+            // The changed modification list is saved first, so that pushing applies it.
+            webApplication.Update(true);
 			try
 			{
-                // Any exception while pushing the changes is swallowed, so Update below still runs
-                // and saves the changed modification list.
                 webApplication.WebService.ApplyWebConfigModifications();
 			}
-            catch
+            catch (Exception exception)
 			{
+				Trace.WriteLine(exception.Message, "AppConfigModifier:Modify");
+				throw;
 			}
-            webApplication.Update(true);
 		}
 
         public static void Execute(string appConfigDescriptionXmlPath,

@@ -30,9 +30,9 @@ namespace DE.Daltedor.SharePoint.Common.Deployment {
 
         public ContentStructureImporter(string contentStructureDescriptionXmlPath, string webUrl) {
             _contentStructureDescriptionXmlPath = contentStructureDescriptionXmlPath;
-            using(var site = new SPSite(webUrl)) {
-                FeatureWeb = site.OpenWeb();
-            }
+            ReceiverProperties = null;
+            // The site stays open: disposing it would close the web that the import uses.
+            FeatureWeb = new SPSite(webUrl).OpenWeb();
         }
 
         #endregion Constructors 

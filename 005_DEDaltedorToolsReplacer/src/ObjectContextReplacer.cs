@@ -143,6 +143,10 @@ namespace DE.Daltedor.Tools.Replacer
                 // Einen eventuellen Indexer auflösen
                 var members = objectContextProperty.PropertyType.GetDefaultMembers();
                 var propertyIndexerValue = ResolveValueType(propertyIndexer);
+                // A key that looks numeric or like a Guid stays the written string when no indexer
+                // takes the type chosen by ResolveValueType, so a string-keyed collection finds it.
+                if (!members.OfType<PropertyInfo>().Any(member => member.GetIndexParameters().Length == 1 && member.GetIndexParameters()[0].ParameterType.IsInstanceOfType(propertyIndexerValue)))
+                    propertyIndexerValue = propertyIndexer;
                 for (int i = 0; i < members.Length; i++)
                 {
                     if (members[i].MemberType == MemberTypes.Property)
@@ -151,11 +155,9 @@ namespace DE.Daltedor.Tools.Replacer
                         var parameters = objectContextProperty.GetIndexParameters();
                         if (parameters.Length == 1)
                         {
-                            // The indexer is used only when its single parameter type equals the
-                            // type chosen by ResolveValueType. Example: "[5]" picks an int
-                            // indexer, while "[\"5\"]" also yields int, so a string-keyed indexer
-                            // is skipped and the property value itself is returned.
-                            if (parameters[0].ParameterType == propertyIndexerValue.GetType())
+                            // The indexer is used when its single parameter takes the key. Example:
+                            // "[5]" picks an int indexer, or an object-keyed one with the int 5.
+                            if (parameters[0].ParameterType.IsInstanceOfType(propertyIndexerValue))
                                 memberContextValue = objectContextProperty.GetValue(memberContextValue, new[] { propertyIndexerValue });
                         }
 

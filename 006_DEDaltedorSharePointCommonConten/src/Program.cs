@@ -6,7 +6,7 @@ namespace DE.Daltedor.SharePoint.Common.ContentStructureImporterConsole
 {
     class Program
     {
-        static void Main(string[] args)
+        static int Main(string[] args)
         {
             // Any argument count other than two only prints the usage text and imports nothing.
             if (args.Length != 2)
@@ -33,11 +33,12 @@ namespace DE.Daltedor.SharePoint.Common.ContentStructureImporterConsole
                 {
                     System.Console.WriteLine(ex.Message);
                     // Waits for a key press so the error message stays visible; the process then
-                    // exits normally without a nonzero exit code.
+                    // exits with -1.
                     System.Console.ReadKey();
+                    return -1;
                 }
             }
-            
+            return 0;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace JALNORIX.Daltedor.SharePoint.SPContentStructure
 {
     class Program
     {
-        static void Main(string[] args)
+        static int Main(string[] args)
         {
             // Anything other than exactly two arguments only prints usage and ends normally, with
             // no error exit code.
@@ -34,19 +34,21 @@ namespace JALNORIX.Daltedor.SharePoint.SPContentStructure
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex.Message);
-                    Console.WriteLine("\\n");
+                    Console.WriteLine();
                     // The inner exception is printed in full because the outer message alone may
                     // not show the cause.
                     if (ex.InnerException != null)
                         Console.WriteLine(ex.InnerException.ToString());
-                    Console.WriteLine("\\n");
+                    Console.WriteLine();
                     Console.WriteLine(ex.StackTrace);
 
                     // Blocks until a key is pressed so the error stays readable, which also stalls
-                    // any unattended run.
+                    // any unattended run; the process then exits with -1.
                     Console.ReadKey(); 
+                    return -1;
                 }
             }
+            return 0;
         }
     }
 }

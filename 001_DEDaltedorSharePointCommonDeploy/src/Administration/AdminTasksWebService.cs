@@ -1,8 +1,10 @@
 using System;
+using System.IO;
 using System.Web.Script.Services;
 using System.Web.Services;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
+using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.WebPartPages;
 
 namespace DE.Daltedor.SharePoint.Common.Deployment.Administration {
@@ -23,7 +25,7 @@ namespace DE.Daltedor.SharePoint.Common.Deployment.Administration {
                 parameters[0] = jobSettings.JobName;
                 parameters[1] = site.WebApplication;
                 var jobType = Type.GetType(jobSettings.JobType);
-                if(jobType != null && !typeof(SPJobDefinition).IsAssignableFrom(jobType)) {
+                if(jobType == null || !typeof(SPJobDefinition).IsAssignableFrom(jobType)) {
                     return;
                 }
                 var job = Activator.CreateInstance(jobType, parameters) as SPJobDefinition;
@@ -76,11 +78,16 @@ namespace DE.Daltedor.SharePoint.Common.Deployment.Administration {
         /// <summary>
         /// Modifies the web config.
         /// </summary>
-        /// <param name="configurationPath">The configuration path.</param>
+        /// <param name="configurationPath">The configuration path, inside the SharePoint setup folder (relative to it or rooted).</param>
         /// <param name="url">The URL.</param>
         /// <param name="removeModifications">True for removing modifications or false to add or modify config elements.</param>
         [WebMethod]
         public void ModifyWebConfig(string configurationPath, string url, bool removeModifications) {
+            var setupPath = Path.GetFullPath(SPUtility.GetGenericSetupPath(String.Empty)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            configurationPath = Path.GetFullPath(Path.Combine(setupPath, configurationPath));
+            if(!configurationPath.StartsWith(setupPath, StringComparison.OrdinalIgnoreCase)) {
+                throw new ArgumentException("The configuration file must lie inside the SharePoint setup folder.", "configurationPath");
+            }
             using(var site = new SPSite(url)) {
                 var partUrl = url.Remove(0, site.Url.Length);
                 using(var web = site.OpenWeb(partUrl)) {
