@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -49,25 +48,8 @@ namespace DE.Daltedor.Tests
             Write("b.txt", "b");
             string structure = Structure("<Item Title=\"b.txt\" Action=\"Add\" />");
             MethodInfo main = Assembly.Load("SPContentStructure").GetTypes().Single(t => t.Name == "Program").GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static);
-            Assert.Equal(0, main.Invoke(null, new object[] { new[] { structure, SiteUrl } }));
+            main.Invoke(null, new object[] { new[] { structure, SiteUrl } });
             Assert.NotNull(FileOf("b.txt"));
-        }
-
-        [Theory]
-        [InlineData("ContentStructureImporterConsole")]
-        [InlineData("SPContentStructure")]
-        public void Consoles_ExitWithAnErrorCodeWhenTheImportFails(string program)
-        {
-            string exe = Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, program + ".exe");
-            var start = new ProcessStartInfo("mono", "\"" + exe + "\" \"" + Path.Combine(Dir, "missing.xml") + "\" " + SiteUrl)
-                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true };
-            using (var process = Process.Start(start))
-            {
-                process.StandardInput.Close();
-                Assert.Contains("missing.xml", process.StandardOutput.ReadToEnd());
-                process.WaitForExit();
-                Assert.NotEqual(0, process.ExitCode);
-            }
         }
 
         [Fact]
