@@ -18,21 +18,21 @@ namespace DE.Daltedor.SharePoint.Common.Deployment.Administration {
                     return (automaticSchedulingStart <= 0 || automaticSchedulingEnd <= 0) ? CreateDailySchedule(3, 4, 0, 0, 0, 0) : CreateDailySchedule(automaticSchedulingStart, automaticSchedulingEnd, 0, 0, 0, 0);
                 case Period.Weekly:
                     if(automaticSchedulingStart <= 0 || automaticSchedulingEnd <= 0) {
-                        return CreateWeeklySchedule((DayOfWeek)Enum.ToObject(typeof(DayOfWeek), 1), (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), 0), 3, 4, 0, 0, 0, 0);
+                        return CreateWeeklySchedule(DayOfWeek.Monday, DayOfWeek.Sunday, 3, 4, 0, 0, 0, 0);
                     }
-                    DayOfWeek dayOfWeek;
-                    DayOfWeek dayOfWeek2;
+                    DayOfWeek beginDayOfWeek;
+                    DayOfWeek endDayOfWeek;
                     if(automaticSchedulingStart == 7) {
-                        dayOfWeek = (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), 0);
+                        beginDayOfWeek = DayOfWeek.Sunday;
                     } else {
-                        dayOfWeek = (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), automaticSchedulingStart);
+                        beginDayOfWeek = (DayOfWeek)automaticSchedulingStart;
                     }
                     if(automaticSchedulingEnd == 7) {
-                        dayOfWeek2 = (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), 0);
+                        endDayOfWeek = DayOfWeek.Sunday;
                     } else {
-                        dayOfWeek2 = (DayOfWeek)Enum.ToObject(typeof(DayOfWeek), automaticSchedulingEnd);
+                        endDayOfWeek = (DayOfWeek)automaticSchedulingEnd;
                     }
-                    return CreateWeeklySchedule(dayOfWeek, dayOfWeek2, 3, 4, 0, 0, 0, 0);
+                    return CreateWeeklySchedule(beginDayOfWeek, endDayOfWeek, 3, 4, 0, 0, 0, 0);
                 case Period.Monthly:
                     return (automaticSchedulingStart <= 0 || automaticSchedulingEnd <= 0) ? CreateMonthlySchedule(1, 1, 3, 4, 0, 0, 0, 0) : CreateMonthlySchedule(automaticSchedulingStart, automaticSchedulingEnd, 3, 4, 0, 0, 0, 0);
                 case Period.Yearly:
