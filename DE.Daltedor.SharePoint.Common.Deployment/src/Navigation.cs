@@ -25,7 +25,6 @@ namespace DE.Daltedor.SharePoint.Common.Deployment
         private HierarchicalList<NavigationItem, NavigationItem> navigationItemsField;
 
         public Navigation()
-            : base ()
         {
             // The list has no owner, so items added through it get a null Parent.
             this.NavigationItems = new HierarchicalList<NavigationItem, NavigationItem>(null);

@@ -45,7 +45,7 @@ namespace DE.Daltedor.SharePoint.Common.Deployment
         /// Sets the permissions.
         /// </summary>
         /// <param name="itemDefinition">The item definition.</param>
-        /// <param name="sharePointObject">The sh ISecurableObject.</param>
+        /// <param name="sharePointObject">The SharePoint ISecurableObject.</param>
         /// <param name="parentWeb">The parent web.</param>
         protected internal static void SetPermissions(IBaseItem itemDefinition, ISecurableObject sharePointObject, SPWeb parentWeb)
         {

@@ -28,7 +28,7 @@ namespace DE.Daltedor.SharePoint.ContentStructureDemoReceiver
                 if (!String.IsNullOrEmpty(contentStructureXmlPathes))
                 {
                     // Empty segments, as in "a.xml;;b.xml;", are dropped before import.
-                    string[] contentStructures = contentStructureXmlPathes.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries); ;
+                    string[] contentStructures = contentStructureXmlPathes.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                     foreach (string contentStructureXmlPath in contentStructures)
                     {
                         ImportContentStructure(properties, contentStructureXmlPath);

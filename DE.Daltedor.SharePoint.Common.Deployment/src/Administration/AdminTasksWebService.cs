@@ -21,16 +21,14 @@ namespace DE.Daltedor.SharePoint.Common.Deployment.Administration {
         [WebMethod]
         public void CreateJob(JobSettings jobSettings) {
             using(var site = new SPSite(jobSettings.SiteUrl)) {
-                var parameters = new object[2];
-                parameters[0] = jobSettings.JobName;
-                parameters[1] = site.WebApplication;
+                var parameters = new object[] { jobSettings.JobName, site.WebApplication };
                 var jobType = Type.GetType(jobSettings.JobType);
                 if(jobType == null || !typeof(SPJobDefinition).IsAssignableFrom(jobType)) {
                     return;
                 }
                 var job = Activator.CreateInstance(jobType, parameters) as SPJobDefinition;
                 if(job != null) {
-                    var duration = ((Period)Enum.Parse(typeof(Period), jobSettings.SchedulingInformation["AutomaticSchedulingDuration"].Value));
+                    var duration = (Period)Enum.Parse(typeof(Period), jobSettings.SchedulingInformation["AutomaticSchedulingDuration"].Value);
                     job.Schedule = AutomaticScheduling.CreateJobSchedule(duration, Int32.Parse(jobSettings.SchedulingInformation["AutomaticSchedulingStart"].Value), Int32.Parse(jobSettings.SchedulingInformation["AutomaticSchedulingEnd"].Value));
                     foreach(var item in jobSettings.Parameters) {
                         job.Properties.Add(item.Name, item.Value);

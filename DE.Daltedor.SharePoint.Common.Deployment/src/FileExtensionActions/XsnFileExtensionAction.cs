@@ -1,5 +1,6 @@
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
+using Microsoft.Office.InfoPath.Server.Administration;
 
 namespace DE.Daltedor.SharePoint.Common.Deployment.FileExtensionActions
 {
@@ -18,25 +19,25 @@ namespace DE.Daltedor.SharePoint.Common.Deployment.FileExtensionActions
 
         public void ExecuteAction(string filePath)
         {
-            Microsoft.Office.InfoPath.Server.Administration.XsnFeatureReceiver xsnFeatureReceiver = new Microsoft.Office.InfoPath.Server.Administration.XsnFeatureReceiver();
+            XsnFeatureReceiver xsnFeatureReceiver = new XsnFeatureReceiver();
             // The property is added before FeatureInstalled, which is passed the same properties
             // object.
-            FeatureReceiverProperties.Feature.Properties.Add(new Microsoft.SharePoint.SPFeatureProperty("InfoPathFormsFeatureRelativeDirectory", filePath + "\\+.xsn"));
+            FeatureReceiverProperties.Feature.Properties.Add(new SPFeatureProperty("InfoPathFormsFeatureRelativeDirectory", filePath + "\\+.xsn"));
             xsnFeatureReceiver.FeatureInstalled(FeatureReceiverProperties);
         }
 
         public void ExecuteAction(Item itemDefinition, SPFile file)
         {
-            Microsoft.Office.InfoPath.Server.Administration.FormsService infoPathService = SPFarm.Local.Services.GetValue<Microsoft.Office.InfoPath.Server.Administration.FormsService>();
+            FormsService infoPathService = SPFarm.Local.Services.GetValue<FormsService>();
             // itemDefinition.Path is taken relative to the feature definition's root directory.
             string xsnFilePath = System.IO.Path.Combine(FeatureReceiverProperties.Definition.RootDirectory, itemDefinition.Path);
-            Microsoft.Office.InfoPath.Server.Administration.FormTemplate formTemplate = infoPathService.FormTemplates.ItemFromFile(xsnFilePath);
+            FormTemplate formTemplate = infoPathService.FormTemplates.ItemFromFile(xsnFilePath);
             // A template already known to the farm is force-upgraded; an unknown one is registered
             // instead.
             if (formTemplate != null)
-                infoPathService.FormTemplates.UpgradeFormTemplate(xsnFilePath, Microsoft.Office.InfoPath.Server.Administration.FormTemplateCollection.UpgradeType.Force);
+                infoPathService.FormTemplates.UpgradeFormTemplate(xsnFilePath, FormTemplateCollection.UpgradeType.Force);
             else
-                Microsoft.Office.InfoPath.Server.Administration.FormTemplateCollection.RegisterFormTemplate(xsnFilePath, FeatureReceiverProperties.Definition, true);
+                FormTemplateCollection.RegisterFormTemplate(xsnFilePath, FeatureReceiverProperties.Definition, true);
         }
     }
 }
