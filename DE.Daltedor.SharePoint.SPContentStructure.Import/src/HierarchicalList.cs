@@ -43,9 +43,9 @@ namespace DE.Daltedor.SharePoint.SPContentStructure.Import
                 _owner = value;
                 // Parent is not serialized, so setting the owner re-links every item already in
                 // the list, including items added before the owner was known.
-                foreach (TItem @item in this)
+                foreach (TItem item in this)
                 {
-                    @item.Parent= Owner;
+                    item.Parent = Owner;
                 }
             }
         }

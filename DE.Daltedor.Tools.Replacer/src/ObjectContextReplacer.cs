@@ -45,19 +45,15 @@ namespace DE.Daltedor.Tools.Replacer
 
         private string ResolveObjectContext(string match, bool ignoreExceptions, Dictionary<string, object> contextDictionary)
         {
-            string objectContext = match;
-            string[] memberNames;
-            string objectContextName;
-            object objectContextValue;
             // "{Ctx.Items[\"a\"].Name}" splits into "Ctx", "Items[\"a\"]" and "Name". A dot or
             // slash inside an indexer or a method argument also splits the token.
-            memberNames = objectContext.Trim('{', '}').Split(new[] {'.', '/'});
+            string[] memberNames = match.Trim('{', '}').Split(new[] {'.', '/'});
             if (memberNames.Length > 0)
             {
-                objectContextName = memberNames[0];
+                string objectContextName = memberNames[0];
                 if (contextDictionary.ContainsKey(objectContextName))
                 {
-                    objectContextValue = contextDictionary[objectContextName];
+                    object objectContextValue = contextDictionary[objectContextName];
                     if (memberNames.Length > 1)
                         return ResolveObjectMembers(memberNames, 1, objectContextValue);
                     return objectContextValue != null ? objectContextValue.ToString() : string.Empty;
@@ -128,7 +124,7 @@ namespace DE.Daltedor.Tools.Replacer
             // Each dotted segment is resolved against the value returned for the previous one, so
             // a null intermediate value makes the next GetType call throw.
             if (index + 1 < memberNames.Length)
-                return ResolveObjectMembers(memberNames, index = index + 1, memberContextValue);
+                return ResolveObjectMembers(memberNames, index + 1, memberContextValue);
             return memberContextValue != null ? memberContextValue.ToString() : string.Empty;
         }
 

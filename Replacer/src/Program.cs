@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 namespace DE.Daltedor.Tools.Replacer
 {
@@ -20,9 +19,8 @@ namespace DE.Daltedor.Tools.Replacer
                         _configurationConstantsPath = args[1];
 
                     var replacerEngine = new ReplacerEngine();
-                    // The cast picks the overload taking a dictionary. With one argument the
-                    // constants path stays empty, not null.
-                    replacerEngine.Execute(args[0], _configurationConstantsPath, (Dictionary<string, object>)null);
+                    // With one argument the constants path stays empty, not null.
+                    replacerEngine.Execute(args[0], _configurationConstantsPath, null);
                     
                     return 0;
                 }
