@@ -34,7 +34,7 @@ namespace DE.Daltedor.Tests
             return Write(name, "<Root xmlns=\"http://daltedor/2009/07/Deployment/1.0/ContentStructure\" Title=\"Root\" Path=\"" + Dir + "\">" + body + "</Root>");
         }
 
-        /// <summary>Imports as 006 does.</summary>
+        /// <summary>Imports as the console program does.</summary>
         protected void Import(string body, string url = SiteUrl)
         {
             new ContentStructureImporter(Structure(body), url).Execute();

@@ -32,9 +32,9 @@ namespace ElementModel
                 items.Add(new Child { Title = args[i] });
             }
             foreach (var element in elements)
-                Console.WriteLine("003 {0}: Action={1} Recursive={2}", element.Identifier, element.Action, element.Recursive);
+                Console.WriteLine("Common {0}: Action={1} Recursive={2}", element.Identifier, element.Action, element.Recursive);
             foreach (var item in items)
-                Console.WriteLine("004 {0}: Parent={1}", item.Title, item.Parent.Title);
+                Console.WriteLine("Import {0}: Parent={1}", item.Title, item.Parent.Title);
         }
     }
 
